@@ -7,8 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 using SkinnedModel;
 using System.Xml.Serialization;
 
@@ -955,7 +953,7 @@ namespace ZombieMassager
                     vibOn = !vibOn;
                     if (vibOn)
                     {
-                        if (pattern == VibrationPattern.Both)
+                        if (pattern == VibrationPattern.BothMotors)
                         {
                             GamePad.SetVibration(index, power / 10, power / 10);
                             for (int i = 0; i < otherControllers.Count; i++)
