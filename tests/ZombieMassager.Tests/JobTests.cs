@@ -1,0 +1,84 @@
+using System.Linq;
+using Microsoft.Xna.Framework.GamerServices;
+using SkinnedModel;
+using Xunit;
+
+namespace ZombieMassager.Tests
+{
+    /// <summary>One test a job of the game, each driven by pad lines as a player types them.</summary>
+    public class JobTests : Pads
+    {
+        [Fact]
+        public void StartLoadsMoansAndHandsTheMenuToThePadThatPressed()
+        {
+            string output = Run(new Game1(), Press("Two Start", "A", "Two A"));
+
+            Assert.StartsWith("sound moan", output);
+            Assert.Equal(new[] { Splash, Menu, Massage.Replace("bloodBottom bloodFill bloodTop ", "") }, Lines(output, "screen:"));
+            // Pad One's A on the menu is not the controlling pad's: only Two's presses sound.
+            Assert.Equal(2, Lines(output, "sound heartbeat").Length);
+        }
+
+        [Fact]
+        public void MenuMovesWrapsGoesBackAndStarts()
+        {
+            string output = Run(new Game1(), Press("A", "DPadDown", "LeftThumbstickUp", "LeftThumbstickUp", "DPadDown", "B", "A", "A"));
+
+            Assert.Equal(new[]
+            {
+                Splash, Menu,
+                "screen: background mainMenuBG selected start_n buy_d shareTrial_N quit_n",
+                Menu,
+                "screen: background mainMenuBG selected start_n buy_n shareTrial_N quit_d",
+                Menu, Splash, Menu,
+                "screen: background speedTube powerTube zombieHead zombieEye useAvatarLocked back pressStartJoin bothMotors"
+            }, Lines(output, "screen:"));
+        }
+
+        [Fact]
+        public void MassagePulsesTheMotorsShakesTheBustAndBStopsThem()
+        {
+            Game1 game = new Game1();
+            string output = Run(game, ToMassage, Press("LeftShoulder", "LeftShoulder", "LeftShoulder"),
+                Press("RightShoulder", "RightShoulder", "RightShoulder", "RightShoulder", "RightShoulder"), Hold("", 4));
+
+            string[] pulses = Lines(output, "One vibration").SkipWhile(l => !l.EndsWith("0.50")).Take(4).ToArray();
+            Assert.Equal(new[] { "One vibration 0.50 0.50", "One vibration 0.00 0.00", "One vibration 0.50 0.50", "One vibration 0.00 0.00" }, pulses);
+            Assert.Contains(Massage, output);
+            Assert.InRange(game.speed, 2.9f, 3.1f);
+
+            AnimationPlayer bust = Field<AnimationPlayer>(game, "zombieAnimation");
+            Assert.True(bust.time > 0);
+            Assert.InRange((bust.jawSpring.endB - bust.jawSpring.endA).Length(), 0.45f, 0.55f);
+            Assert.All(bust.GetSkinTransforms(), m => Assert.False(float.IsNaN(m.Translation.X)));
+
+            output = Run(new Game1(), ToMassage, Press("LeftShoulder", "RightShoulder"), Hold("", 2), Press("B"), Hold("", 2));
+            Assert.EndsWith(Menu, Lines(output, "screen:").Last());
+            Assert.Equal("One vibration 0.00 0.00", Lines(output, "One vibration").Last());
+        }
+
+        [Fact]
+        public void AnotherPadJoinsTheVibrationAndLeavesIt()
+        {
+            string output = Run(new Game1(), ToMassage, Press("LeftShoulder", "RightShoulder", "Two Start"), Hold("", 3),
+                Press("Two A"), Hold("", 3));
+
+            string[] two = Lines(output, "Two vibration");
+            Assert.Contains("Two vibration 0.10 0.10", two);
+            Assert.Equal("Two vibration 0.00 0.00", two.Last());
+            int left = output.LastIndexOf("Two vibration");
+            Assert.Contains("One vibration 0.10 0.10", output.Substring(left));
+        }
+
+        [Fact]
+        public void QuitEndsTheGameAndExitStopsEveryJoinedPad()
+        {
+            string output = Run(new Game1(), ToMassage, Press("B", "DPadUp", "A", "DPadDown"));
+            Assert.Equal("screen: background mainMenuBG selected start_n buy_n shareTrial_N quit_d", Lines(output, "screen:").Last());
+
+            output = Run(new Game1(), ToMassage, Press("LeftShoulder", "RightShoulder", "Two Start"), Hold("", 2.2));
+            Assert.Equal(new[] { "One vibration 0.00 0.00", "Two vibration 0.00 0.00" },
+                output.TrimEnd().Split('\n').TakeLast(2).Select(l => l.Trim()));
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Xunit;
+
+namespace ZombieMassager.Tests
+{
+    /// <summary>The rules the jobs rest on: springs, the levels' ramp and the pulse.</summary>
+    public class RuleTests : Pads
+    {
+        static readonly GameTime frame = new GameTime { ElapsedGameTime = TimeSpan.FromSeconds(1 / 60.0) };
+
+        [Fact]
+        public void SpringKeepsItsRestLengthAndFallsUnderGravity()
+        {
+            Spring spring = new Spring(Vector3.Zero, new Vector3(0.5f, 0, 0)) { constraint = false };
+            for (int i = 0; i < 300; i++)
+            {
+                spring.endA = Vector3.Zero;
+                spring.Update(frame, 1);
+                Assert.InRange((spring.endB - spring.endA).Length(), 0.499f, 0.501f);
+            }
+            Assert.True(spring.endB.Y < -0.1f);
+        }
+
+        [Fact]
+        public void ChainSettlesToItsLinkLengthsHangingDown()
+        {
+            List<Vector3> links = new List<Vector3> { Vector3.Zero, new Vector3(0, 0, -0.1f), new Vector3(0, 0, -0.3f), new Vector3(0, 0, -0.4f) };
+            SpringChain chain = new SpringChain(links);
+            for (int i = 0; i < 600; i++)
+            {
+                chain.nodes[0] = Vector3.Zero;
+                chain.Update(frame);
+            }
+            float[] lengths = { 0.1f, 0.2f, 0.1f };
+            for (int i = 0; i < 3; i++)
+                Assert.InRange((chain.nodes[i + 1] - chain.nodes[i]).Length(), lengths[i] - 0.005f, lengths[i] + 0.005f);
+            Assert.True(chain.nodes[3].Y < -0.3f);
+        }
+
+        [Fact]
+        public void LevelsSkipZeroToOneSettleWithinATenthAndClampToTheRange()
+        {
+            Guide.IsTrialMode = false;
+            Recorder game = new Recorder();
+            Run(game, ToMassage, Press("LeftTrigger", "LeftTrigger", "LeftShoulder"), Hold("", 1),
+                Press("LeftShoulder", "LeftShoulder"), Hold("", 1), Press("LeftTrigger", "LeftTrigger", "LeftTrigger"), Hold("", 1),
+                Hold("LeftThumbstickUp", 3), Hold("", 2), Press("LeftTrigger"), Hold("", 1));
+
+            Assert.DoesNotContain(game.Speeds, s => s > 0 && s < 1);
+            Assert.Contains(1f, game.Speeds);
+            Assert.InRange(game.Speeds[120], 2.9f, 3.1f);
+            Assert.Equal(0, game.Speeds[200]);
+            Assert.InRange(game.Speeds.Max(), 9.9f, 10.1f);
+            Assert.InRange(game.Speeds.Last(), 8.9f, 9.1f);
+            Assert.All(game.Speeds.Zip(game.Speeds.Skip(1)), p =>
+                Assert.True(Math.Abs(p.Second - p.First) < 0.1001f || Math.Min(p.First, p.Second) == 0 && Math.Max(p.First, p.Second) <= 1.0001f));
+        }
+
+        [Fact]
+        public void PulseHalfPeriodShortensAsSpeedRises()
+        {
+            foreach (int presses in new[] { 3, 5 })
+            {
+                Recorder game = new Recorder();
+                Run(game, ToMassage, Press(Enumerable.Repeat("LeftShoulder RightShoulder", presses).ToArray()), Hold("", 5));
+                List<int> pulses = game.FramesPrinting("One vibration");
+                double seconds = (pulses[pulses.Count - 1] - pulses[pulses.Count - 3]) / 120.0;
+                Assert.Equal(1 - presses / 10.0 + 0.05, seconds, 0.02);
+            }
+        }
+    }
+}
