@@ -80,5 +80,55 @@ namespace ZombieMassager.Tests
             Assert.Equal(new[] { "One vibration 0.00 0.00", "Two vibration 0.00 0.00" },
                 output.TrimEnd().Split('\n').TakeLast(2).Select(l => l.Trim()));
         }
+
+        [Fact]
+        public void PatternsDriveTheMotorsEachTheirWayInTheFullVersion()
+        {
+            Guide.IsTrialMode = false;
+            string output = Run(new Game1(), ToMassage, Press("LeftShoulder", "LeftShoulder", "LeftShoulder"),
+                Press("RightShoulder", "RightShoulder", "RightShoulder", "RightShoulder", "RightShoulder"), Hold("", 2),
+                Press("A"), Hold("", 2), Press("A"), Hold("", 2), Press("A"), Hold("", 2),
+                Press("A"), Hold("LeftTrigger", 1), Hold("LeftTrigger RightTrigger", 1), Hold("", 1));
+
+            string[][] patterns = output.Split("sound heartbeat").Skip(3)
+                .Select(p => Lines(p, "One vibration").Select(l => l.Substring(14)).Distinct().OrderBy(l => l).ToArray()).ToArray();
+            Assert.Equal(new[] { "0.00 0.00", "0.50 0.00" }, patterns[0]);
+            Assert.Equal(new[] { "0.00 0.00", "0.00 0.50" }, patterns[1]);
+            Assert.Equal(new[] { "0.00 0.50", "0.50 0.00" }, patterns[2]);
+            Assert.Equal(new[] { "0.00 0.00", "0.30 0.00", "0.30 0.50" }, patterns[3]);
+            Assert.EndsWith("One vibration 0.00 0.00", output.TrimEnd());
+            Assert.Contains("speedTubeManual powerTubeManual", output);
+        }
+
+        [Fact]
+        public void TrialShowsTheBuyScreenEvery45SecondsAndANoPressLeaksThrough()
+        {
+            Game1 game = new Game1();
+            string output = Run(game, ToMassage, Press("LeftShoulder", "RightShoulder"), Hold("", 45), Press("A"), Hold("", 45), Press("B"), Hold("", 1));
+
+            string[] screens = Lines(output, "screen:");
+            Assert.Equal(2, screens.Count(l => l.EndsWith("bothMotors buyScreen")));
+            Assert.EndsWith("useAvatarLocked back pressStartJoin bothMotors", screens.Last());
+            Assert.Single(Lines(output, "message Cant buy :(: Looks like you can't buy games with the current account"));
+            Assert.Equal(0, game.speed + game.power + game.targetSpeed + game.targetPower);
+        }
+
+        [Fact]
+        public void BuyInTheMenuGoesToTheMarketplace()
+        {
+            string output = Run(new Game1(), Press("A", "DPadDown", "A"));
+
+            Assert.EndsWith("message Cant buy :(: Looks like you can't buy games with the current account", output.TrimEnd());
+        }
+
+        [Fact]
+        public void ShareFailsWithNobodySignedInAndUnlocksAvatars()
+        {
+            string output = Run(new Game1(), ShareThenMassage);
+
+            Assert.Contains("message Didnt work...: Guess you cant send messages for some reason... But I'm a nice guy, so Avatars Unlocked anyway!", output);
+            Assert.Contains("screen: background mainMenuBG selected start_d buy_n share_n quit_n", output);
+            Assert.Equal("screen: background speedTube powerTube zombieHead zombieEye useAvatar back pressStartJoin bothMotors", Lines(output, "screen:").Last());
+        }
     }
 }

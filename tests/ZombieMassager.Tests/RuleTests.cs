@@ -72,5 +72,52 @@ namespace ZombieMassager.Tests
                 Assert.Equal(1 - presses / 10.0 + 0.05, seconds, 0.02);
             }
         }
+
+        [Fact]
+        public void FullVersionMenuSkipsBuyBothWaysAndWraps()
+        {
+            Guide.IsTrialMode = false;
+            string output = Run(new Game1(), Press("A", "DPadDown", "DPadUp", "LeftThumbstickUp", "DPadDown", "LeftThumbstickDown", "DPadDown", "DPadDown"));
+
+            string[] items = Lines(output, "screen: background mainMenuBG selected ").Select(l => l.Substring(39)).ToArray();
+            Assert.Equal(new[]
+            {
+                "start_d share_n quit_n", "start_n share_d quit_n", "start_d share_n quit_n", "start_n share_n quit_d",
+                "start_d share_n quit_n", "start_n share_d quit_n", "start_n share_n quit_d", "start_d share_n quit_n"
+            }, items);
+        }
+
+        [Fact]
+        public void TrialCapsSpeedAndPowerAtFive()
+        {
+            Game1 game = new Game1();
+            Run(game, ToMassage, Press(Enumerable.Repeat("LeftShoulder RightShoulder", 8).ToArray()), Hold("", 1),
+                Hold("LeftThumbstickUp RightThumbstickUp", 2), Hold("", 1));
+
+            Assert.Equal(5, game.targetSpeed);
+            Assert.Equal(5, game.targetPower);
+            Assert.InRange(game.speed, 4.9f, 5.1f);
+            Assert.InRange(game.power, 4.9f, 5.1f);
+        }
+
+        [Fact]
+        public void TrialLocksEveryPatternButBoth()
+        {
+            Recorder game = new Recorder();
+            string[] pattern = Press("A", "LeftShoulder RightShoulder", "LeftShoulder RightShoulder").Concat(Hold("", 2)).ToArray();
+            string output = Run(game, ToMassage, Press("LeftShoulder RightShoulder"), Hold("", 1), pattern, pattern, pattern, pattern, pattern);
+
+            string[] screens = Lines(output, "screen: background speedTube");
+            foreach (string motor in new[] { "leftMotor", "rightMotor", "alternate", "manualControl" })
+                Assert.Contains(screens, l => l.EndsWith(motor + " locked"));
+            int locked = game.FramesPrinting("sound heartbeat")[2], unlocked = game.FramesPrinting("sound heartbeat")[6];
+            Assert.All(game.Speeds.Skip(locked).Take(unlocked - locked), s => Assert.Equal(0, s));
+            Assert.All(game.Powers.Skip(locked).Take(unlocked - locked), p => Assert.Equal(0, p));
+            // A step may set a motor for a moment, but every frame ends with the motors stopped.
+            Assert.All(game.Printed.Skip(locked).Take(unlocked - locked).Where(p => p.Contains("vibration")),
+                p => Assert.EndsWith("One vibration 0.00 0.00\n", p));
+            Assert.EndsWith("bothMotors", screens.Last());
+            Assert.InRange(game.Speeds.Last(), 1.9f, 2.1f);
+        }
     }
 }
