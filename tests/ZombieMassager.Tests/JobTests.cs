@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using SkinnedModel;
 using Xunit;
@@ -129,6 +130,53 @@ namespace ZombieMassager.Tests
             Assert.Contains("message Didnt work...: Guess you cant send messages for some reason... But I'm a nice guy, so Avatars Unlocked anyway!", output);
             Assert.Contains("screen: background mainMenuBG selected start_d buy_n share_n quit_n", output);
             Assert.Equal("screen: background speedTube powerTube zombieHead zombieEye useAvatar back pressStartJoin bothMotors", Lines(output, "screen:").Last());
+        }
+
+        [Fact]
+        public void AvatarTakesTheBustsPlaceMovesWithItsHeadAndFrownsWhileBothLevelsAreUp()
+        {
+            Recorder game = new Recorder();
+            game.Watch = g => new object[]
+            {
+                Field<AvatarExpression>(g, "avatarExpression").Mouth,
+                Field<AnimationPlayer>(g, "zombieAnimation").GetBoneTransforms().Take(3).ToArray(),
+                Field<Matrix[]>(g, "avatarBones").Where((m, i) => i == 5 || i == 14 || i == 19).ToArray(),
+                Field<AvatarRenderer>(g, "avatarRenderer") != null
+            };
+            string output = Run(game, ShareThenMassage, Press("LeftShoulder RightShoulder", "X"), Hold("", 4),
+                Press("LeftTrigger RightTrigger"), Hold("", 1), Press("X"));
+
+            string[] screens = Lines(output, "screen: background");
+            Assert.Contains("screen: background bloodBottom bloodFill bloodTop speedTube powerTube pressStartJoin bothMotors", screens);
+            Assert.Contains("screen: background bloodBottom bloodFill bloodTop speedTube powerTube avatar useZombie pressStartJoin bothMotors", screens);
+            Assert.Contains("zombieHead zombieEye useAvatar back", screens.Last());
+            int x = game.FramesPrinting("sound heartbeat")[3];
+            int loaded = game.Watched.FindIndex(w => (bool)((object[])w)[3]);
+            Assert.Equal(3, (loaded - x) / 60.0, 0.05);
+            object[] angry = (object[])game.Watched[x + 220], neutral = (object[])game.Watched[x + 300];
+            Assert.Equal(AvatarMouth.Angry, angry[0]);
+            Assert.Equal(AvatarMouth.Neutral, neutral[0]);
+            Assert.Equal(((object[])game.Watched[x + 219])[1], angry[2]);
+            Assert.NotEqual(Matrix.Identity, ((Matrix[])angry[2])[2]);
+        }
+
+        [Fact]
+        public void HiddenCodeOpensTheShooterWhoseRainbowsMakeTheBustMoanAndThePadsBuzz()
+        {
+            Game1 game = new Game1();
+            string output = Run(game, ToMassage, Press("LeftShoulder RightShoulder", "Two A"), Hold("", 1), Code, Hold("", 2),
+                Hold("LeftThumbstickRight", 0.8), Press("A"), Hold("", 2), Press("B"), Hold("", 0.5));
+
+            string shooter = output.Substring(output.IndexOf("sound meaning"));
+            Assert.Contains("screen: background zombieHead zombieEye rainbowMesh back retical", shooter);
+            // The code's own A fires one rainbow at the centre; the aimed A fires the second.
+            Assert.Equal(2, Lines(shooter, "sound moan").Length);
+            Assert.Equal(2, Lines(shooter, "Two vibration 1.00 1.00").Length);
+            Assert.Equal("One vibration 0.00 0.00", Lines(shooter, "One vibration").Last());
+            Assert.Equal(1280, Field<Vector2>(game, "reticalPos").X);
+            Assert.Contains("zombieHead zombieEye useAvatarLocked back pressStartJoin", Lines(output, "screen:").Last());
+            Assert.False(game.zombieShooterMode);
+            Assert.Equal(0, game.speed + game.targetSpeed + game.power + game.targetPower);
         }
     }
 }

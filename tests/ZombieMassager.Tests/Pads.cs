@@ -51,6 +51,9 @@ namespace ZombieMassager.Tests
         /// <summary>The menu's Share, which unlocks avatars, then Start.</summary>
         public static readonly string[] ShareThenMassage = Press("A", "DPadDown", "DPadDown", "A", "DPadUp", "DPadUp", "A");
 
+        /// <summary>The hidden code, on the D-pad.</summary>
+        public static readonly string[] Code = Press("DPadUp", "DPadUp", "DPadDown", "DPadDown", "DPadLeft", "DPadRight", "DPadLeft", "DPadRight", "B", "A");
+
         public static string[] Lines(string output, string start)
         {
             return output.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.StartsWith(start)).ToArray();
@@ -58,8 +61,10 @@ namespace ZombieMassager.Tests
 
         public static T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
-                .GetValue(owner);
+            Type type = owner.GetType();
+            while (type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance) == null)
+                type = type.BaseType;
+            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         public const string Splash = "screen: background logo pressStart";
@@ -67,12 +72,14 @@ namespace ZombieMassager.Tests
         public const string Massage = "screen: background bloodBottom bloodFill bloodTop speedTube powerTube zombieHead zombieEye useAvatarLocked back pressStartJoin bothMotors";
     }
 
-    /// <summary>Game1 as it is, noting after each frame's Update its levels and what it printed.</summary>
+    /// <summary>Game1 as it is, noting after each frame's Update its levels, what it printed and what Watch picks.</summary>
     public class Recorder : Game1
     {
         public readonly List<float> Speeds = new List<float>();
         public readonly List<float> Powers = new List<float>();
         public readonly List<string> Printed = new List<string>();
+        public readonly List<object> Watched = new List<object>();
+        public Func<Recorder, object> Watch = game => null;
 
         protected override void Update(GameTime gameTime)
         {
@@ -81,6 +88,7 @@ namespace ZombieMassager.Tests
             Speeds.Add(speed);
             Powers.Add(power);
             Printed.Add(Pads.Output.ToString().Substring(start));
+            Watched.Add(Watch(this));
         }
 
         /// <summary>The frames whose Update printed a line containing the text.</summary>

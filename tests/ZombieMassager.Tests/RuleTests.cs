@@ -119,5 +119,53 @@ namespace ZombieMassager.Tests
             Assert.EndsWith("bothMotors", screens.Last());
             Assert.InRange(game.Speeds.Last(), 1.9f, 2.1f);
         }
+
+        [Fact]
+        public void CodeStepsCountWithinThreeSecondsAndItsBStaysOnTheScreen()
+        {
+            string[] stick = Press("LeftThumbstickUp", "LeftThumbstickUp", "LeftThumbstickDown", "LeftThumbstickDown");
+            string[] rest = Press("LeftThumbstickLeft", "LeftThumbstickRight", "LeftThumbstickLeft", "LeftThumbstickRight", "B", "A");
+
+            string output = Run(new Game1(), ToMassage, stick, Hold("", 2.5), rest, Hold("", 0.5));
+            Assert.Contains("sound meaning", output);
+            Assert.Single(Lines(output, Menu));
+
+            output = Run(new Game1(), ToMassage, stick, Hold("", 3.5), rest, Hold("", 0.5));
+            Assert.DoesNotContain("sound meaning", output);
+            // Past the pause the code starts again, so its B goes back to the menu and its A starts anew.
+            Assert.Equal(2, Lines(output, Menu).Length);
+        }
+
+        /// <summary>Enters the shooter, lets the code's own rainbow land, then aims with the stick.</summary>
+        static string[] Aim(string stick) { return ToMassage.Concat(Code).Concat(Hold("", 2.5)).Concat(Hold(stick, 0.8)).ToArray(); }
+
+        [Fact]
+        public void RainbowsFlyAtTheBustAndHitEitherCollisionSphere()
+        {
+            foreach ((string stick, double seconds) in new[] { ("LeftThumbstickRight", 1.504), ("LeftThumbstickDown", 1.361) })
+            {
+                Recorder game = new Recorder();
+                Run(game, Aim(stick), Press("A"), Hold("", 2));
+                int fired = game.FramesPrinting("sound heartbeat").Last(), hit = game.FramesPrinting("sound moan").Last();
+                Assert.Equal(seconds, (hit - fired) / 60.0, 0.02);
+            }
+        }
+
+        [Fact]
+        public void HitsAddFivePowerUpToTenWhichDrains15ASecond()
+        {
+            Recorder game = new Recorder();
+            Run(game, Aim("LeftThumbstickRight"), Press("A", "A", "A"), Hold("", 3));
+
+            int hit = game.FramesPrinting("sound moan")[1];
+            Assert.Equal(new[] { hit, hit + 2, hit + 4 }, game.FramesPrinting("sound moan").Skip(1));
+            Assert.Equal(4.75, game.Powers[hit], 0.01);
+            Assert.Equal(9.25, game.Powers[hit + 2], 0.01);
+            Assert.Equal(9.75, game.Powers[hit + 4], 0.01);
+            Assert.Equal(9.75, game.Powers.Max(), 0.01);
+            Assert.Equal(4.75, game.Powers[hit + 24], 0.01);
+            Assert.Equal(0, game.Powers[hit + 45]);
+            Assert.EndsWith("One vibration 1.00 1.00", game.Printed[hit].Trim());
+        }
     }
 }
