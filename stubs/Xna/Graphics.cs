@@ -2,7 +2,6 @@
 // drawn is noted by name, and a frame whose names differ from the last one's prints a line.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.Serialization;

@@ -44,7 +44,6 @@ namespace Microsoft.Xna.Framework
         public static Vector3 operator -(Vector3 a, Vector3 b) { return From(a.N - b.N); }
         public static Vector3 operator -(Vector3 a) { return From(-a.N); }
         public static Vector3 operator *(Vector3 a, float s) { return From(a.N * s); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + " Z:" + Z + "}"; }
     }
 
     /// <summary>4x4 matrix; default(Matrix) is all zeros. Reads and writes as 16 numbers in XML.</summary>
