@@ -62,12 +62,16 @@ namespace Microsoft.Xna.Framework.Input
         /// <summary>Clamps each motor to 0..1 and prints the pad's motors when they change.</summary>
         public static bool SetVibration(PlayerIndex index, float leftMotor, float rightMotor)
         {
-            string line = string.Format(CultureInfo.InvariantCulture, "{0} vibration {1:0.00} {2:0.00}",
-                index, Math.Clamp(leftMotor, 0, 1), Math.Clamp(rightMotor, 0, 1));
+            string line = VibrationLine(index, Math.Clamp(leftMotor, 0, 1), Math.Clamp(rightMotor, 0, 1));
             if (line != vibration[(int)index])
                 Console.WriteLine(line);
             vibration[(int)index] = line;
             return true;
+        }
+
+        static string VibrationLine(PlayerIndex index, float leftMotor, float rightMotor)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0} vibration {1:0.00} {2:0.00}", index, leftMotor, rightMotor);
         }
 
         /// <summary>Starts a run: all pads released and still, lines read from the reader.</summary>
@@ -75,7 +79,7 @@ namespace Microsoft.Xna.Framework.Input
         {
             Array.Clear(states);
             for (int i = 0; i < 4; i++)
-                vibration[i] = string.Format(CultureInfo.InvariantCulture, "{0} vibration {1:0.00} {1:0.00}", (PlayerIndex)i, 0f);
+                vibration[i] = VibrationLine((PlayerIndex)i, 0, 0);
             return new PadInput(reader);
         }
 
