@@ -96,27 +96,19 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
+    /// <summary>Takes the values the game sets; nothing is rendered with them.</summary>
     public class EffectParameter
     {
-        object value;
-        public void SetValue(float value) { this.value = value; }
-        public void SetValue(Vector3 value) { this.value = value; }
-        public void SetValue(Matrix value) { this.value = value; }
-        public void SetValue(Matrix[] value) { this.value = value.Clone(); }
+        public void SetValue(float value) { }
+        public void SetValue(Vector3 value) { }
+        public void SetValue(Matrix value) { }
+        public void SetValue(Matrix[] value) { }
     }
 
     public class EffectParameterCollection
     {
-        readonly Dictionary<string, EffectParameter> parameters = new Dictionary<string, EffectParameter>();
-        public EffectParameter this[string name]
-        {
-            get
-            {
-                if (!parameters.ContainsKey(name))
-                    parameters[name] = new EffectParameter();
-                return parameters[name];
-            }
-        }
+        readonly EffectParameter parameter = new EffectParameter();
+        public EffectParameter this[string name] { get { return parameter; } }
     }
 
     public class Effect
