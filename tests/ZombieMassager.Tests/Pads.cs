@@ -62,9 +62,10 @@ namespace ZombieMassager.Tests
         public static T Field<T>(object owner, string name)
         {
             Type type = owner.GetType();
-            while (type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance) == null)
+            FieldInfo field;
+            while ((field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)) == null)
                 type = type.BaseType;
-            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            return (T)field.GetValue(owner);
         }
 
         public const string Splash = "screen: background logo pressStart";
