@@ -101,11 +101,13 @@ namespace SkinnedModel
                 zombiePower = Game1.game.power;
                 zombieSpeed = Game1.game.speed;
             }
-            // On the first frame the springs are rebuilt from the current world transforms and
+            // On the first frame the springs are rebuilt from the bind pose's world transforms and
             // made still, so they start hanging at rest instead of swinging from their constructor
             // positions.
             if (firstUpdate)
             {
+                skinningDataValue.BindPose.CopyTo(boneTransforms, 0);
+                UpdateWorldTransforms(rootTransform);
                 jawSpring.endA = worldTransforms[3].Translation;
                 jawSpring.endB = jawSpring.endA + new Vector3(0, -0.5f, 0);
                 jawSpring.makeStill();
@@ -116,6 +118,8 @@ namespace SkinnedModel
                 // Cuts eye spring gravity to a fifth, a cut made only once, on the first frame.
                 eyeSpring.gravity *= 0.2f;
 
+                for (int i = 0; i < danglingSprings.nodes.Count; i++)
+                    danglingSprings.nodes[i] = worldTransforms[5 + i].Translation;
                 danglingSprings.makeStill();
 
                 firstUpdate = false;

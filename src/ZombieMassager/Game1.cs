@@ -738,6 +738,7 @@ namespace ZombieMassager
                     avatarExpression.LeftEyebrow = AvatarEyebrow.Neutral;
                     avatarExpression.Mouth = AvatarMouth.Neutral;
                 }
+                avatarAnimation.BoneTransforms.CopyTo(avatarBones, 0);
                 // Three avatar bones are driven from the first three zombie bone transforms, so
                 // the avatar picks up the zombie's motion. The avatar indices 5, 14 and 19 are
                 // kept as given.
@@ -929,7 +930,7 @@ namespace ZombieMassager
                     power = 0;
                 }
             }
-            if (justPressed(Buttons.A, index) && !showBuyScreen && !showMenu && !showSplash)
+            if (justPressed(Buttons.A, index) && !showBuyScreen && !showMenu && !showSplash && !zombieShooterMode)
             {
                 button.Play();
                 int newPattern = (int)pattern;

@@ -32,8 +32,8 @@ namespace ZombieMassager
 
         public Spring(Vector3 a, Vector3 b)
         {
-            endA = a;
-            endB = b;
+            endA = oldA = a;
+            endB = oldB = b;
 
             originalLength = (a - b).Length();
         }

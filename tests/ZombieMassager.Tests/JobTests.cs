@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -39,7 +40,8 @@ namespace ZombieMassager.Tests
         [Fact]
         public void MassagePulsesTheMotorsShakesTheBustAndBStopsThem()
         {
-            Game1 game = new Game1();
+            Recorder game = new Recorder();
+            game.Watch = g => new[] { Field<AnimationPlayer>(g, "zombieAnimation").jawSpring.endB, Field<AnimationPlayer>(g, "zombieAnimation").danglingSprings.nodes[3] };
             string output = Run(game, ToMassage, Press("LeftShoulder", "LeftShoulder", "LeftShoulder"),
                 Press("RightShoulder", "RightShoulder", "RightShoulder", "RightShoulder", "RightShoulder"), Hold("", 4));
 
@@ -51,6 +53,9 @@ namespace ZombieMassager.Tests
             AnimationPlayer bust = Field<AnimationPlayer>(game, "zombieAnimation");
             Assert.True(bust.time > 0);
             Assert.InRange((bust.jawSpring.endB - bust.jawSpring.endA).Length(), 0.45f, 0.55f);
+            // From the first frame after Start, the jaw and the chain hang at rest under their bones, with no jump.
+            IEnumerable<Vector3[]> ends = game.Watched.Skip(game.FramesPrinting("sound heartbeat")[1] + 1).Cast<Vector3[]>();
+            Assert.All(ends.Zip(ends.Skip(1)), p => Assert.True((p.Second[0] - p.First[0]).Length() < 0.05f && (p.Second[1] - p.First[1]).Length() < 0.05f));
             Assert.All(bust.GetSkinTransforms(), m => Assert.False(float.IsNaN(m.Translation.X)));
 
             output = Run(new Game1(), ToMassage, Press("LeftShoulder", "RightShoulder"), Hold("", 2), Press("B"), Hold("", 2));

@@ -16,6 +16,9 @@ namespace ZombieMassager.Tests
         public void SpringKeepsItsRestLengthAndFallsUnderGravity()
         {
             Spring spring = new Spring(Vector3.Zero, new Vector3(0.5f, 0, 0)) { constraint = false };
+            // Built at rest: the first step moves end B by gravity alone, not by its own position.
+            spring.Update(frame, 1);
+            Assert.InRange((spring.endB - new Vector3(0.5f, 0, 0)).Length(), 0, 0.01f);
             for (int i = 0; i < 300; i++)
             {
                 spring.endA = Vector3.Zero;
@@ -144,9 +147,9 @@ namespace ZombieMassager.Tests
         {
             foreach ((string stick, double seconds) in new[] { ("LeftThumbstickRight", 1.504), ("LeftThumbstickDown", 1.361) })
             {
-                Recorder game = new Recorder();
+                Recorder game = new Recorder { Watch = g => Field<List<Rainbow>>(g, "rainbows").Count };
                 Run(game, Aim(stick), Press("A"), Hold("", 2));
-                int fired = game.FramesPrinting("sound heartbeat").Last(), hit = game.FramesPrinting("sound moan").Last();
+                int hit = game.FramesPrinting("sound moan").Last(), fired = game.Watched.FindLastIndex(hit - 1, c => (int)c == 0) + 1;
                 Assert.Equal(seconds, (hit - fired) / 60.0, 0.02);
             }
         }
