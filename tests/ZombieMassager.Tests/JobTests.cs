@@ -41,7 +41,11 @@ namespace ZombieMassager.Tests
         public void MassagePulsesTheMotorsShakesTheBustAndBStopsThem()
         {
             Recorder game = new Recorder();
-            game.Watch = g => new[] { Field<AnimationPlayer>(g, "zombieAnimation").jawSpring.endB, Field<AnimationPlayer>(g, "zombieAnimation").danglingSprings.nodes[3] };
+            game.Watch = g =>
+            {
+                AnimationPlayer player = Field<AnimationPlayer>(g, "zombieAnimation");
+                return new[] { player.jawSpring.endB, player.danglingSprings.nodes[3] };
+            };
             string output = Run(game, ToMassage, Press("LeftShoulder", "LeftShoulder", "LeftShoulder"),
                 Press("RightShoulder", "RightShoulder", "RightShoulder", "RightShoulder", "RightShoulder"), Hold("", 4));
 
