@@ -937,7 +937,7 @@ namespace ZombieMassager
                 newPattern++;
                 // The pattern cycles through the five values 0 to 4. This must stay in step with
                 // the enum and the motorState list.
-                if (newPattern >= 5)
+                if (newPattern >= (int)VibrationPattern.Count)
                     newPattern = 0;
                 pattern = (VibrationPattern)newPattern;
             }
