@@ -85,16 +85,16 @@ namespace SkinnedModel
                     // Ramps towards the setting by 10 units per second, capped at the setting.
                     // Going down, the sign is negative, so the value falls by the same rate and
                     // the Min takes the lower value.
-                    zombieSpeed = (float)Math.Min(zombieSpeed + Math.Sign(Game1.game.speed - zombieSpeed) * 10 * (float)gameTime.ElapsedGameTime.TotalSeconds, Game1.game.speed);
+                    zombieSpeed = Math.Min(zombieSpeed + Math.Sign(Game1.game.speed - zombieSpeed) * 10 * (float)gameTime.ElapsedGameTime.TotalSeconds, Game1.game.speed);
                 }
                 else
-                    zombieSpeed = (float)Math.Max(zombieSpeed - 5 * (float)gameTime.ElapsedGameTime.TotalSeconds, 0);
+                    zombieSpeed = Math.Max(zombieSpeed - 5 * (float)gameTime.ElapsedGameTime.TotalSeconds, 0);
                 if (Game1.game.manualRightOn)
                 {
-                    zombiePower = (float)Math.Min(zombiePower + Math.Sign(Game1.game.power - zombiePower) * 10 * (float)gameTime.ElapsedGameTime.TotalSeconds, Game1.game.power);
+                    zombiePower = Math.Min(zombiePower + Math.Sign(Game1.game.power - zombiePower) * 10 * (float)gameTime.ElapsedGameTime.TotalSeconds, Game1.game.power);
                 }
                 else
-                    zombiePower = (float)Math.Max(zombiePower - 5 * (float)gameTime.ElapsedGameTime.TotalSeconds, 0);
+                    zombiePower = Math.Max(zombiePower - 5 * (float)gameTime.ElapsedGameTime.TotalSeconds, 0);
             }
             else
             {
@@ -218,7 +218,7 @@ namespace SkinnedModel
             // per segment between neighbouring nodes.
             boneTransforms[3] = getMatrixForSpring(jawSpring.endB - jawSpring.endA) * skinningDataValue.BindPose[3];
             boneTransforms[4] = getMatrixForSpring(eyeSpring.endB - eyeSpring.endA) * skinningDataValue.BindPose[4];
-            boneTransforms[5] = Matrix.CreateRotationZ(0) * getMatrixForSpring(danglingSprings.nodes[1] - danglingSprings.nodes[0]) * skinningDataValue.BindPose[5];
+            boneTransforms[5] = getMatrixForSpring(danglingSprings.nodes[1] - danglingSprings.nodes[0]) * skinningDataValue.BindPose[5];
             boneTransforms[6] = getMatrixForSpring(danglingSprings.nodes[2] - danglingSprings.nodes[1]) * skinningDataValue.BindPose[6];
             boneTransforms[7] = getMatrixForSpring(danglingSprings.nodes[3] - danglingSprings.nodes[2]) * skinningDataValue.BindPose[7];
         }

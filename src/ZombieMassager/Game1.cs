@@ -291,7 +291,6 @@ namespace ZombieMassager
             {
                 boneTransforms[i] = Matrix.Identity;
                 invBindPos[i] = Matrix.Invert(bust.Bones[i].Transform);
-                string name = bust.Bones[i].Name;
             }
 
             if (skinningData == null)
@@ -909,8 +908,8 @@ namespace ZombieMassager
                 // The clamp runs after the ramp, so a target pushed past 10 or under 0 this frame
                 // is only corrected here. Speed may take one step toward the unclamped value
                 // before this line.
-                targetSpeed = (float)Math.Min(Math.Max(targetSpeed, 0), 10);
-                targetPower = (float)Math.Min(Math.Max(targetPower, 0), 10);
+                targetSpeed = Math.Min(Math.Max(targetSpeed, 0), 10);
+                targetPower = Math.Min(Math.Max(targetPower, 0), 10);
             }
             // The trial caps the targets at 5, which is half of the full range.
             if (Guide.IsTrialMode)
