@@ -1095,30 +1095,27 @@ namespace ZombieMassager
 
                 if (justPressed(Buttons.A, index) || justPressed(Buttons.RightTrigger, index))
                 {
-                    Vector3 velocity = Vector3.Zero;
-                    Vector3 direction = Vector3.Zero;
-                    // The shot direction comes from the reticle offset from screen centre, with Y
-                    // flipped from screen-down to world-up. The beam travels along that direction
-                    // at twice unit length, and direction is the reverse of velocity.
-                    velocity = new Vector3(reticalPos - new Vector2(640, 360), 0);
-                    velocity.Y *= -1;
+                    // The shot's side comes from the reticle offset from screen centre, with Y
+                    // flipped from screen-down to world-up. The beam starts two units out on that
+                    // side and flies back toward the centre at unit speed.
+                    Vector3 position = new Vector3(reticalPos - new Vector2(640, 360), 0);
+                    position.Y *= -1;
                     // A reticle sitting on the centre gives a zero vector, which cannot be
                     // normalised. In that case a random direction is chosen first, so the later
                     // Normalize after clearing Z has a nonzero vector unless the random X and Y
                     // both come out exactly 0.
-                    if (velocity.Length() < 1)
+                    if (position.Length() < 1)
                     {
-                        velocity.X = random.Next(100) - 50;
-                        velocity.Y = random.Next(100) - 50;
-                        velocity.Z = random.Next(100) - 50;
-                        velocity.Normalize();
+                        position.X = random.Next(100) - 50;
+                        position.Y = random.Next(100) - 50;
+                        position.Z = random.Next(100) - 50;
+                        position.Normalize();
                     }
-                    velocity.Z = 0;
-                    velocity.Normalize();
-                    direction = -velocity;
-                    velocity *= 2;
-                    Rainbow beam = new Rainbow(velocity, direction);
-                    rainbows.Add(beam);
+                    position.Z = 0;
+                    position.Normalize();
+                    Vector3 velocity = -position;
+                    position *= 2;
+                    rainbows.Add(new Rainbow(position, velocity));
                 }
                 // The list is walked backwards so that RemoveAt on a hit does not skip the element
                 // that follows it.
