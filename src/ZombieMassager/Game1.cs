@@ -66,7 +66,7 @@ namespace ZombieMassager
 
         int codePos = 0;
         List<Buttons> codeButtons = new List<Buttons>();
-        List<Buttons> codeButtons2 = new List<Buttons>();
+        List<Buttons> codeStickButtons = new List<Buttons>();
         List<GamePadState> lastState = new List<GamePadState>();
         bool oneController = true;
         SoundEffect rainbowMean;
@@ -138,16 +138,16 @@ namespace ZombieMassager
             codeButtons.Add(Buttons.B);
             codeButtons.Add(Buttons.A);
             
-            codeButtons2.Add(Buttons.LeftThumbstickUp);
-            codeButtons2.Add(Buttons.LeftThumbstickUp);
-            codeButtons2.Add(Buttons.LeftThumbstickDown);
-            codeButtons2.Add(Buttons.LeftThumbstickDown);
-            codeButtons2.Add(Buttons.LeftThumbstickLeft);
-            codeButtons2.Add(Buttons.LeftThumbstickRight);
-            codeButtons2.Add(Buttons.LeftThumbstickLeft);
-            codeButtons2.Add(Buttons.LeftThumbstickRight);
-            codeButtons2.Add(Buttons.B);
-            codeButtons2.Add(Buttons.A);
+            codeStickButtons.Add(Buttons.LeftThumbstickUp);
+            codeStickButtons.Add(Buttons.LeftThumbstickUp);
+            codeStickButtons.Add(Buttons.LeftThumbstickDown);
+            codeStickButtons.Add(Buttons.LeftThumbstickDown);
+            codeStickButtons.Add(Buttons.LeftThumbstickLeft);
+            codeStickButtons.Add(Buttons.LeftThumbstickRight);
+            codeStickButtons.Add(Buttons.LeftThumbstickLeft);
+            codeStickButtons.Add(Buttons.LeftThumbstickRight);
+            codeStickButtons.Add(Buttons.B);
+            codeStickButtons.Add(Buttons.A);
 
         }
 
@@ -375,9 +375,9 @@ namespace ZombieMassager
 
         void swapY(ref Vector3 v)
         {
-            float zTemp = v.Y;
+            float yTemp = v.Y;
             v.Y = v.Z;
-            v.Z = zTemp;
+            v.Z = yTemp;
         }
 
         /// <summary>
@@ -655,7 +655,7 @@ namespace ZombieMassager
                 if (codePos == 0 || zombieShooterMode)
                 {
 
-                    if (!justPressed(codeButtons[codePos], index) && !justPressed(codeButtons2[codePos], index))
+                    if (!justPressed(codeButtons[codePos], index) && !justPressed(codeStickButtons[codePos], index))
                     {
                         button.Play();
                         if (zombieShooterMode)
@@ -679,10 +679,10 @@ namespace ZombieMassager
             // Each step of the hidden code can be entered with the D-pad or the left stick, which
             // is why both lists are checked at the same position. They have the same length, so
             // codePos indexes both safely. Finishing all 10 steps enters shooter mode.
-            if (justPressed(codeButtons[codePos], index) || justPressed(codeButtons2[codePos], index))
+            if (justPressed(codeButtons[codePos], index) || justPressed(codeStickButtons[codePos], index))
             {
                 codePos++;
-                if (codePos >= codeButtons2.Count)
+                if (codePos >= codeStickButtons.Count)
                 {
                     GamePad.SetVibration(index, 0, 0);
                     for (int i = 0; i < otherControllers.Count; i++)
@@ -1260,21 +1260,21 @@ namespace ZombieMassager
     Matrix.CreateRotationZ(speedRot) *
     Matrix.CreateTranslation(new Vector3(212 + speedTex.Width * 0.5f, 120 + speedTex.Height * 0.75f, 0)));
 
-            int s = 48;
+            int bloodX = 48;
             
 
             if (speed > 0)
             {
 
-                spriteBatch.Draw(bloodBot, new Vector2(s, 373), Color.White);
+                spriteBatch.Draw(bloodBot, new Vector2(bloodX, 373), Color.White);
                
                 // The fill height maps speed 1 to 0 pixels and speed 10 to 369 pixels, because 410
                 // * (speed / 10 - 0.1) gives 0 at speed 1 and 369 at speed 10. The bar is only
                 // drawn when speed is above zero, and the ramp never leaves speed strictly between
                 // 0 and 1 for long, so h is not expected to go negative.
                 int h = (int)((410) * (speed / 10f - 0.1f));
-                spriteBatch.Draw(bloodFill, new Rectangle(s, 373 - h, bloodFill.Width, h), Color.White);
-                spriteBatch.Draw(bloodTop, new Vector2(s, 373 - h), Color.White);
+                spriteBatch.Draw(bloodFill, new Rectangle(bloodX, 373 - h, bloodFill.Width, h), Color.White);
+                spriteBatch.Draw(bloodTop, new Vector2(bloodX, 373 - h), Color.White);
             }
                 
                 if (pattern == VibrationPattern.Manual)
@@ -1293,10 +1293,10 @@ namespace ZombieMassager
            
             if (power > 0)
             {
-                spriteBatch.Draw(bloodBot, new Vector2(s, 373), Color.White);
+                spriteBatch.Draw(bloodBot, new Vector2(bloodX, 373), Color.White);
                 int h = (int)((410) * (power / 10f - 0.1f));
-                spriteBatch.Draw(bloodFill, new Rectangle(s, 373 - h, bloodFill.Width, h), Color.White);
-                spriteBatch.Draw(bloodTop, new Vector2(s, 373 - h), Color.White);
+                spriteBatch.Draw(bloodFill, new Rectangle(bloodX, 373 - h, bloodFill.Width, h), Color.White);
+                spriteBatch.Draw(bloodTop, new Vector2(bloodX, 373 - h), Color.White);
             }
             
             if (pattern == VibrationPattern.Manual)

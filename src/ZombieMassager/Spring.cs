@@ -1,6 +1,6 @@
 #region File Description
 //-----------------------------------------------------------------------------
-// SpringSystem.cs
+// Spring.cs
 //
 // Spring with two ends, integrated under gravity and kept at its rest length.
 //-----------------------------------------------------------------------------

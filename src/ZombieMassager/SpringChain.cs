@@ -1,6 +1,6 @@
 #region File Description
 //-----------------------------------------------------------------------------
-// SpringChainSystem.cs
+// SpringChain.cs
 //
 // Chain of nodes integrated under gravity and kept at their rest distances.
 //-----------------------------------------------------------------------------
