@@ -738,9 +738,8 @@ namespace ZombieMassager
                     avatarExpression.Mouth = AvatarMouth.Neutral;
                 }
                 avatarAnimation.BoneTransforms.CopyTo(avatarBones, 0);
-                // Three avatar bones are driven from the first three zombie bone transforms, so
-                // the avatar picks up the zombie's motion. The avatar indices 5, 14 and 19 are
-                // kept as given.
+                // Avatar bones 5, 14 and 19 are driven from the first three zombie bone
+                // transforms, so the avatar picks up the zombie's motion.
                 avatarBones[5] = zombieAnimation.GetBoneTransforms()[0];
                 avatarBones[14] = zombieAnimation.GetBoneTransforms()[1];
                 avatarBones[19] = zombieAnimation.GetBoneTransforms()[2];
@@ -934,8 +933,8 @@ namespace ZombieMassager
                 button.Play();
                 int newPattern = (int)pattern;
                 newPattern++;
-                // The pattern cycles through the five values 0 to 4. This must stay in step with
-                // the enum and the motorState list.
+                // The pattern cycles through the five values before Count. The motorState list
+                // must stay in step with the enum.
                 if (newPattern >= (int)VibrationPattern.Count)
                     newPattern = 0;
                 pattern = (VibrationPattern)newPattern;
