@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -84,11 +85,12 @@ namespace ZombieMassager.Tests
 
         protected override void Update(GameTime gameTime)
         {
-            int start = Pads.Output.GetStringBuilder().Length;
+            StringBuilder output = Pads.Output.GetStringBuilder();
+            int start = output.Length;
             base.Update(gameTime);
             Speeds.Add(speed);
             Powers.Add(power);
-            Printed.Add(Pads.Output.ToString().Substring(start));
+            Printed.Add(output.ToString(start, output.Length - start));
             Watched.Add(Watch(this));
         }
 

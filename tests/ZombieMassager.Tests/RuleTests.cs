@@ -113,7 +113,8 @@ namespace ZombieMassager.Tests
             string[] screens = Lines(output, "screen: background speedTube");
             foreach (string motor in new[] { "leftMotor", "rightMotor", "alternate", "manualControl" })
                 Assert.Contains(screens, l => l.EndsWith(motor + " locked"));
-            int locked = game.FramesPrinting("sound heartbeat")[2], unlocked = game.FramesPrinting("sound heartbeat")[6];
+            List<int> steps = game.FramesPrinting("sound heartbeat");
+            int locked = steps[2], unlocked = steps[6];
             Assert.All(game.Speeds.Skip(locked).Take(unlocked - locked), s => Assert.Equal(0, s));
             Assert.All(game.Powers.Skip(locked).Take(unlocked - locked), p => Assert.Equal(0, p));
             // A step may set a motor for a moment, but every frame ends with the motors stopped.
@@ -160,8 +161,9 @@ namespace ZombieMassager.Tests
             Recorder game = new Recorder();
             Run(game, Aim("LeftThumbstickRight"), Press("A", "A", "A"), Hold("", 3));
 
-            int hit = game.FramesPrinting("sound moan")[1];
-            Assert.Equal(new[] { hit, hit + 2, hit + 4 }, game.FramesPrinting("sound moan").Skip(1));
+            List<int> moans = game.FramesPrinting("sound moan");
+            int hit = moans[1];
+            Assert.Equal(new[] { hit, hit + 2, hit + 4 }, moans.Skip(1));
             Assert.Equal(4.75, game.Powers[hit], 0.01);
             Assert.Equal(9.25, game.Powers[hit + 2], 0.01);
             Assert.Equal(9.75, game.Powers[hit + 4], 0.01);
